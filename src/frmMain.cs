@@ -118,11 +118,18 @@ namespace HIDTest
         }
 
         /// <summary>
-        /// With wait set, EndInvoke blocks until transferSyncedData has run, so the label is
-        /// updated before the caller continues.
+        /// With wait set, transferSyncedData has run before this returns, so the label is updated
+        /// before the caller continues: directly on the UI thread, where EndInvoke would wait for
+        /// the message loop it blocks, else through EndInvoke.
         /// </summary>
         void invokeTransferSyncedData(bool wait = false)
         {
+            if (wait && !InvokeRequired)
+            {
+                transferSyncedData();
+                return;
+            }
+
             var result = BeginInvoke((Action)(() =>
             {
                 transferSyncedData();
