@@ -140,13 +140,13 @@ namespace HIDTest.Protocol
         /// </summary>
         public static string GetScreenshot(UsbComm usb_comm, string write_filename)
         {
+            using (var event1 = new ManualResetEvent(false))
             {
                 bool done = false;
                 var req1 = new UsbMessage();
                 req1.AddByte(UsbMessage.CmdCodeTakeScreenShot);
                 string error = "";
                 var sync_resp1 = new UsbMessage(); 
-                var event1 = new ManualResetEvent(false);
                 // The callback may run on another thread, so results are copied into captured
                 // locals and the event releases the waiting thread.
                 usb_comm.SendReceive(req1, (UsbMessage response, string error_) => {
