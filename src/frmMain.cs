@@ -215,21 +215,21 @@ namespace HIDTest
 
         private void btnReadDevice_Click(object sender, EventArgs e)
         {
-            // String IDs 1, 0, 2 and 3 fill type, serial, software and hardware. Only the last
+            // The type, serial, software and hardware queries fill their fields. Only the last
             // callback refreshes the UI, so the first three results appear when it runs.
-            UsbActions.GetString(m_usbComm, 1, (bool success, string str) =>
+            UsbActions.GetString(m_usbComm, UsbMessage.CmdCodeGetDeviceType, (bool success, string str) =>
             {
                 lock (SyncedDataLock) SyncedData.DeviceType = success ? str : "";
             });
-            UsbActions.GetString(m_usbComm, 0, (bool success, string str) =>
+            UsbActions.GetString(m_usbComm, UsbMessage.CmdCodeGetSerial, (bool success, string str) =>
             {
                 lock (SyncedDataLock) SyncedData.Serial = success ? str : "";
             });
-            UsbActions.GetString(m_usbComm, 2, (bool success, string str) =>
+            UsbActions.GetString(m_usbComm, UsbMessage.CmdCodeGetSwVersion, (bool success, string str) =>
             {
                 lock (SyncedDataLock) SyncedData.SwVersion = success ? str : "";
             });
-            UsbActions.GetString(m_usbComm, 3, (bool success, string str) =>
+            UsbActions.GetString(m_usbComm, UsbMessage.CmdCodeGetHwVersion, (bool success, string str) =>
             {
                 lock (SyncedDataLock)
                 {
