@@ -159,7 +159,6 @@ namespace HIDTest.Protocol
                 event1.WaitOne();
                 // Reset so the same event can be reused for each data request below.
                 event1.Reset();
-                var sync_resp2 = sync_resp1;
                 Console.WriteLine("2.R:" + (sync_resp1 != null ? sync_resp1.GetString() : ""));
                 Console.WriteLine("2.E:" + error);
 
@@ -173,7 +172,7 @@ namespace HIDTest.Protocol
                 {
                     // The device must answer the take-screenshot command with exactly "OK" before
                     // any data is requested.
-                    if (sync_resp2.GetString() != "OK")
+                    if (sync_resp1.GetString() != "OK")
                         return "Screen shot not supported";
 
                     // FileMode.Create truncates an existing file, so a failed transfer still

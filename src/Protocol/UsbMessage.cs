@@ -209,7 +209,7 @@ namespace HIDTest.Protocol
                     return ParseResult.SEQUENCE_NO_ERROR;
                 }
 
-                int frame_used_bytes = (int)frame.GetByteAt(2);  //this is the number of valud bytes in the last frame which might indicat 'short'
+                int frame_used_bytes = frame.GetByteAt(2);  //this is the number of valud bytes in the last frame which might indicat 'short'
                 if (frame_used_bytes > 61)  // a bad length, 61 max in the ending frame
                 {
                     return ParseResult.INVALID_LENGTH;
