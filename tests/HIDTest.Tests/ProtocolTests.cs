@@ -9,7 +9,7 @@ using ParseResult = HIDTest.Protocol.UsbMessage.ParseResult;
 namespace HIDTest.Tests
 {
     /// <summary>
-    /// The frames, CRC and firmware blocks that the jobs rest on.
+    /// The frames, CRC and firmware blocks that the program's commands rest on.
     /// </summary>
     public class ProtocolTests
     {

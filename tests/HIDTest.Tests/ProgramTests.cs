@@ -17,10 +17,10 @@ using Xunit;
 namespace HIDTest.Tests
 {
     /// <summary>
-    /// One test a job of ../shared/JOBS.md, on the simulated device of stubs/ that
+    /// The program's buttons and calls, each on the simulated device of stubs/ that
     /// HIDTEST_DEVICE_PID picks; closing all devices after each test unplugs it.
     /// </summary>
-    public class JobTests : IDisposable
+    public class ProgramTests : IDisposable
     {
         frmMain m_form;
         UsbComm m_usbComm;
